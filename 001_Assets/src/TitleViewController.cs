@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TitleViewController : MonoBehaviour
+{
+    public GameObject Title;
+    public Text Username;
+    private Text text;
+    [SerializeField]
+    private Button logoutButton;
+
+    private void OnEnable()
+    {
+        CommonManager.Instance.SetTitleViewController(this);
+        text = Title.GetComponentInChildren<Text>();
+    }
+
+    /// <summary>
+    /// A null string hides the title. An empty string shows an empty title.
+    /// </summary>
+    public void SetText(string s)
+    {
+        if (s == null)
+        {
+            Title.SetActive(false);
+            return;
+        }
+        Title.SetActive(true);
+        text.text = s;
+    }
+
+    public void SetUsername(string username)
+    {
+        Username.text = username;
+    }
+
+    public void SetLogoutButtonInteractable(bool isActive)
+    {
+        logoutButton.interactable = isActive;
+    }
+}
