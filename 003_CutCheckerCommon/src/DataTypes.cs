@@ -52,11 +52,17 @@ namespace CutChecker.Common
     }
 
     /// <summary>
-    /// These properties hide the base members of the same name and are never assigned in this
-    /// class, so they stay null.
+    /// These properties hide the base members of the same name with their typed copies.
     /// </summary>
     public class ImageQuestion : Question
     {
+        public ImageQuestion(string id, string text, string textHelp, ImageOption[] options, ImageOption[] rigthAnswer)
+            : base(id, text, textHelp, options, rigthAnswer, ActionType.ImageQuestion)
+        {
+            Options = options;
+            RigthAnswer = rigthAnswer;
+        }
+
         public ImageOption[] Options { get; private set; }
         public ImageOption[] RigthAnswer { get; private set; }
     }

@@ -517,7 +517,7 @@ namespace CutChecker.Common
             IDirectory animationDirectory = null;
             // The result is ignored: if the directory is not found, animationDirectory stays null
             // and AnimationHandler receives null.
-            _surgeryContent.TryGetDirectory(path, ref animationDirectory);
+            _surgeryContent.TryGetDirectory(path, out animationDirectory);
             var animationHandler = new AnimationHandler(animationDirectory, exposures, frameRate, lastFrameExposure);
             var animation = animationHandler.Load();
             return animation;

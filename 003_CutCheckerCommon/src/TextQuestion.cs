@@ -5,6 +5,12 @@ namespace CutChecker.Common {
     /// Представляет вопрос на текстовый ответ.
     /// </summary>
     public class TextQuestion : Question {
+        public TextQuestion(string id, string text, string textHelp, TextOption[] options, TextOption[] rigthAnswer)
+            : base(id, text, textHelp, options, rigthAnswer, ActionType.TextQuestion) {
+            Options = options;
+            RigthAnswer = rigthAnswer;
+        }
+
         /// <summary>
         /// Возвращает все варианты ответов.
         /// </summary>

@@ -119,6 +119,7 @@ namespace CutChecker
             // The loader needs the instrument catalogue before any surgery package is read, so
             // this must precede every GetSurgeryData call.
             SurgeryLoader.Initialize(_instrumentDirectory.Instruments);
+            Core.ExecutionLog.Initialize(_instrumentDirectory.Instruments);
             _log.Debug("Инструменты заданы.");
 
             SurgeryDescription[] surgeryOperations = _contentProvider.GetAvailableSurgeryOperations();

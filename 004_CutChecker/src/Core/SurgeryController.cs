@@ -113,14 +113,14 @@ namespace CutChecker.Core
             // Пишем время начала
             _executionLog.SetStart();
             // Втыкаем текущую операцию в UI
-            if (currentAction.Type == ActionType.NoAnswerQuestion || currentAction.Type == ActionType.AnswerQuestion)
+            if (currentAction.Type == ActionType.TextQuestion || currentAction.Type == ActionType.ImageQuestion)
             {
                 var question = _enumerator.CurrentQuestion;
                 switch (currentAction.Type)
                 {
-                    case ActionType.NoAnswerQuestion: _uiController.ShowTextQuestion((TextQuestion)question);
+                    case ActionType.TextQuestion: _uiController.ShowTextQuestion((TextQuestion)question);
                         break;
-                    case ActionType.AnswerQuestion: _uiController.ShowImageQuestion((ImageQuestion)question);
+                    case ActionType.ImageQuestion: _uiController.ShowImageQuestion((ImageQuestion)question);
                         break;
                 }
                 // Questions return early so that PrepareManipulation is never called for them.
@@ -131,12 +131,12 @@ namespace CutChecker.Core
             ManipulationType manipulationType = ManipulationType.Click;
             switch (((Action)manipulation).Type)
             {
-                case ActionType.ClickPoint:
-                case ActionType.ClickArea:
+                case ActionType.ClickPointAction:
+                case ActionType.ClickAreaAction:
                     manipulationType = ManipulationType.Click;
                     break;
-                case ActionType.DrawLine:
-                case ActionType.DrawArea:
+                case ActionType.DrawLineAction:
+                case ActionType.DrawAreaAction:
                     manipulationType = ManipulationType.Line;
                     break;
             }
@@ -158,7 +158,7 @@ namespace CutChecker.Core
             // the last step has passed.
             if (manipulation == null) return; // Возможна только манипуляция
             var currentAction = _enumerator.Current;
-            if (currentAction.Type == ActionType.NoAnswerQuestion || currentAction.Type == ActionType.AnswerQuestion) return;
+            if (currentAction.Type == ActionType.TextQuestion || currentAction.Type == ActionType.ImageQuestion) return;
             // Выбран ли нужный инструмент?
             bool isInstrumentTrue = manipulation.AcceptableInstruments.Contains(selectedInstrument);
             double acuracy = 0;
@@ -167,18 +167,18 @@ namespace CutChecker.Core
             {
                 switch (((Action)manipulation).Type)
                 {
-                    case ActionType.DrawLine:
+                    case ActionType.DrawLineAction:
                     // A line action cannot be answered by a click. Reaching this case means the UI
                     // sent the wrong input kind for the prepared manipulation.
-                    case ActionType.DrawArea: throw new InvalidOperationException();
-                    case ActionType.ClickPoint:
+                    case ActionType.DrawAreaAction: throw new InvalidOperationException();
+                    case ActionType.ClickPointAction:
                         acuracy = CheckClickPointAction(point);
                         break;
-                    case ActionType.ClickArea:
+                    case ActionType.ClickAreaAction:
                         acuracy = CheckClickAreaAction(point);
                         break;
                 }
-                if (_log.IsVerbose && ((Action)manipulation).Type != ActionType.ClickArea)
+                if (_log.IsVerbose && ((Action)manipulation).Type != ActionType.ClickAreaAction)
                     _log.DebugFormat("Manipulation accurasy is {0:F4} threshold is {1}.", acuracy, manipulation.AccuracyThreshold);
             }
             else
@@ -190,7 +190,7 @@ namespace CutChecker.Core
             Attempt attempt;
             // Area clicks are logged as a plain pass/fail, because their accuracy is only the 0 or
             // MaxValue marker. Point clicks keep the measured accuracy and the threshold.
-            if (((Action)manipulation).Type == ActionType.ClickArea)
+            if (((Action)manipulation).Type == ActionType.ClickAreaAction)
                 attempt = new Attempt(identifier, isClickSuccessfull, _wasPromptRequested, !isInstrumentTrue);
             else
                 attempt = new Attempt(identifier, acuracy, manipulation.AccuracyThreshold, _wasPromptRequested, !isInstrumentTrue);
@@ -232,7 +232,7 @@ namespace CutChecker.Core
             var manipulation = _enumerator.CurrentManipulation;
             if (manipulation == null) return; // Возможна только манипуляция
             var currentAction = _enumerator.Current;
-            if (currentAction.Type == ActionType.NoAnswerQuestion || currentAction.Type == ActionType.AnswerQuestion) return;
+            if (currentAction.Type == ActionType.TextQuestion || currentAction.Type == ActionType.ImageQuestion) return;
             // Выбран ли нужный инструмент?
             bool isInstrumentTrue = manipulation.AcceptableInstruments.Contains(selectedInstrument);
             // The first vertex is read before the instrument or the action type is checked. An
@@ -245,14 +245,14 @@ namespace CutChecker.Core
             {
                 switch (((Action)manipulation).Type)
                 {
-                    case ActionType.ClickPoint:
+                    case ActionType.ClickPointAction:
                     // A click action cannot be answered by a drawn line. This mirrors the guard in
                     // Clicked.
-                    case ActionType.ClickArea: throw new InvalidOperationException();
-                    case ActionType.DrawLine:
+                    case ActionType.ClickAreaAction: throw new InvalidOperationException();
+                    case ActionType.DrawLineAction:
                         acuracy = CheckDrawLineAction(polygon);
                         break;
-                    case ActionType.DrawArea:
+                    case ActionType.DrawAreaAction:
                         acuracy = CheckDrawAreaAction(polygon);
                         break;
                 }
