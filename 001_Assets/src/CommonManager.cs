@@ -149,7 +149,7 @@ public class CommonManager
     /// </summary>
     public void SetHelpAccess(bool accessMode)
     {
-        if (Assets.Scripts.Data.MenuManager.Instance.CurrentMode == SurgeryControllerMode.Play)
+        if (Assets.Scripts.Data.MenuManager.Instance.CurrentMode == SurgeryControllerMode.Check)
         {
             accessMode = false;
         }

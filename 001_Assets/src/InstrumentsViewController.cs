@@ -5,6 +5,7 @@ using CutChecker.Common;
 using ImageConvert;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 /// <summary>
 /// Panel of instrument tiles. Each tile in instrumentItems sits at the same index as its instrument

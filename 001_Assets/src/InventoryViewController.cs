@@ -1,8 +1,10 @@
+using Assets.Scripts.Data;
 using CutChecker.Common;
 using ImageConvert;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 /// <summary>
 /// Контроллер инвентаря

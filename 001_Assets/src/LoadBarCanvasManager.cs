@@ -130,8 +130,8 @@ public class LoadBarCanvasManager : MonoBehaviour
             count++;
             yield return new WaitForEndOfFrame();
         }
-        // Stays alive until the tool canvas is shown; the bar is not hidden here.
-        while (CanvasSwitcher.Instance.CurrentCanvas != Canvas.ToolCanvas)
+        // Stays alive until the Surgery canvas is shown; the bar is not hidden here.
+        while (CanvasSwitcher.Instance.CurrentCanvas != CanvasType.Surgery)
         {
             yield return new WaitForEndOfFrame();
         }

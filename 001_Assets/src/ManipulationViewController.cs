@@ -1,4 +1,3 @@
-using Assets.Scripts.Core;
 using Assets.Scripts.Data;
 using System.Collections;
 using System.Collections.Generic;

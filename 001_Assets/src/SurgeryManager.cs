@@ -487,7 +487,7 @@ public class SurgeryManager
     /// </summary>
     public void GetHelp()
     {
-        if (currentMode == SurgeryControllerMode.Play)
+        if (currentMode == SurgeryControllerMode.Check)
         {
             return;
         }

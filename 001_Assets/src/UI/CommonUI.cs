@@ -140,9 +140,9 @@ namespace UI
             this.modeDictionary.Clear();
             // The keys are the menu labels shown to the user and are passed to MenuManager as they
             // are; each label maps to one mode.
-            this.modeDictionary.Add("Контрольный", SurgeryControllerMode.Control);
-            this.modeDictionary.Add("Обучающий", SurgeryControllerMode.Training);
-            this.modeDictionary.Add("Ознакомительный", SurgeryControllerMode.Exploratory);
+            this.modeDictionary.Add("Контрольный", SurgeryControllerMode.Check);
+            this.modeDictionary.Add("Обучающий", SurgeryControllerMode.Exercise);
+            this.modeDictionary.Add("Ознакомительный", SurgeryControllerMode.Introductory);
 
             Assets.Scripts.Data.MenuManager.Instance.SetUIController(this);
 

@@ -31,7 +31,7 @@ namespace Assets.Scripts.Data
         /// The mode chosen in the selector. It only becomes CurrentMode when StartNewSurgery runs.
         /// </summary>
         public SurgeryControllerMode CheckedMode;
-        public SurgeryControllerMode CurrentMode = SurgeryControllerMode.Training;
+        public SurgeryControllerMode CurrentMode = SurgeryControllerMode.Exercise;
         private List<Texture2D> previewImageTextures = new List<Texture2D>();
 
         public static MenuManager Instance => instance;
@@ -119,7 +119,7 @@ namespace Assets.Scripts.Data
         /// </summary>
         public void Show()
         {
-            CurrentMode = SurgeryControllerMode.Training;
+            CurrentMode = SurgeryControllerMode.Exercise;
             ScreenLoader.Instance.LoadScreen(Screens.Description);
         }
 

@@ -1,9 +1,0 @@
-/// <summary>
-/// None is the last value, not 0.
-/// </summary>
-public enum CanvasType
-{
-    Surgery,
-    Autorization,
-    None
-}
