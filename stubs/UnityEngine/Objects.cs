@@ -76,6 +76,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => Tree().SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Tree().SelectMany(g => g.components.OfType<T>()).ToArray();
 
@@ -110,6 +111,7 @@ namespace UnityEngine
         public RectTransform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
     }
@@ -213,11 +215,16 @@ namespace UnityEngine
         private class Routine { public MonoBehaviour Owner; public IEnumerator Body; public float ResumeAt; }
         private static readonly List<Routine> routines = new List<Routine>();
 
-        /// <summary>Starts the scene: Awake and OnEnable of every active object, root by root in order.</summary>
-        public static void Start()
+        /// <summary>
+        /// Starts the scene: Awake and OnEnable of every behaviour on an active object, in tree order,
+        /// the types named first (the project's script execution order) before the rest.
+        /// </summary>
+        public static void Start(params Type[] executionOrder)
         {
             Loading = false;
-            foreach (var root in Roots.ToList()) Refresh(root);
+            var all = Roots.ToList().SelectMany(r => r.Tree()).SelectMany(g => g.components.OfType<Behaviour>()).ToList();
+            int Rank(Behaviour b) { var i = Array.IndexOf(executionOrder, b.GetType()); return i < 0 ? executionOrder.Length : i; }
+            foreach (var b in all.OrderBy(Rank)) Wake(b);
         }
 
         /// <summary>One frame: Start, Update, coroutines, OnGUI.</summary>
@@ -278,24 +285,24 @@ namespace UnityEngine
         {
             if (Loading) return;
             foreach (var g in go.Tree().ToList())
-            {
                 foreach (var b in g.components.OfType<Behaviour>().ToList())
-                {
-                    if (!g.components.Contains(b)) continue;
-                    if (!b.awoken && g.activeInHierarchy)
-                    {
-                        b.awoken = true;
-                        Call(b, "Awake");
-                    }
-                    var wanted = b.awoken && b.isActiveAndEnabled;
-                    if (wanted && !b.onEnableCalled)
-                    {
-                        b.onEnableCalled = true;
-                        Call(b, "OnEnable");
-                    }
-                    else if (!wanted && b.onEnableCalled) Disable(b);
-                }
+                    if (g.components.Contains(b)) Wake(b);
+        }
+
+        private static void Wake(Behaviour b)
+        {
+            if (!b.awoken && b.gameObject.activeInHierarchy)
+            {
+                b.awoken = true;
+                Call(b, "Awake");
             }
+            var wanted = b.awoken && b.isActiveAndEnabled;
+            if (wanted && !b.onEnableCalled)
+            {
+                b.onEnableCalled = true;
+                Call(b, "OnEnable");
+            }
+            else if (!wanted && b.onEnableCalled) Disable(b);
         }
 
         internal static void Disable(Behaviour b)
