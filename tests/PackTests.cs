@@ -22,7 +22,7 @@ namespace Tests
             SurgeryLoader.Initialize(instruments.Instruments);
             var surgery = SurgeryLoader.LoadSurgeryOperation(File.OpenRead(operationPak));
             Assert.Equal("Аппендэктомия", surgery.Name);
-            Assert.Equal(2, surgery.Stages.Length);
+            Assert.Equal(3, surgery.Stages.Length);
             Assert.Equal(6, surgery.Stages.Sum(s => s.Actions.Count));
             Assert.Equal(3, ((DrawLineAction)surgery.Stages[0].Actions[1]).Animation.Frames.Count);
         }

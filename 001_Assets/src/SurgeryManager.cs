@@ -376,10 +376,12 @@ public class SurgeryManager
         ushort xPoint = (ushort)((position.x - lb.x) * xRatio);
         ushort yPoint = (ushort)(1000 - (position.y - lb.y) * yRatio);
         var point = new _2dPrimitives.Point(xPoint, yPoint);
-        surgeryUiController.CurrentSurgeryController.Clicked(point, currentInstrument);
+        var instrument = currentInstrument;
         InstrumentsViewController.Instance.ResetAllSelections();
-        // Every click uses up the held instrument, so the player must pick it again.
+        // Every click uses up the held instrument, so the player must pick it again. It is put down
+        // before the click is checked, so that clearing the line does not wipe the error point.
         SetCurrentInstrument(-1);
+        surgeryUiController.CurrentSurgeryController.Clicked(point, instrument);
     }
 
     /// <summary>

@@ -100,7 +100,10 @@ internal static class Program
             foreach (var g in Walk(child.gameObject, covered)) yield return g;
     }
 
-    private static string Label(GameObject go) => go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.gameObject.activeInHierarchy)?.text ?? string.Empty;
+    /// <summary>What an object shows: its text, or else the size of its picture.</summary>
+    private static string Label(GameObject go) =>
+        go.GetComponentsInChildren<Text>().FirstOrDefault(t => t.gameObject.activeInHierarchy)?.text ??
+        (go.GetComponent<Image>()?.sprite is Sprite sprite && sprite.texture.width > 1 ? sprite.ToString() : string.Empty);
 
     private static void EndEditing()
     {
