@@ -159,6 +159,9 @@ public class InventoryViewController : MonoBehaviour
 
         //высота контента
         float contentHeight = 0;
+        // The groups of an earlier operation are removed, so a new start lists each group once.
+        if (instrumentGroups != null)
+            foreach (var group in instrumentGroups) Destroy(group);
         //список групп инструментов
         instrumentGroups = new List<GameObject>();
         // Groups are placed in the dictionary's key order.

@@ -404,9 +404,12 @@ public class SurgeryManager
         }
 
         var line = _2dPrimitives.Polygon.MakeWith(points2d);
-        surgeryUiController.CurrentSurgeryController.LineDrawn(line, currentInstrument);
+        var instrument = currentInstrument;
+        // As in VerifyPoint, the instrument is put down before the line is checked, so that the
+        // results of a last step keep their marks on the tiles.
         InstrumentsViewController.Instance.ResetAllSelections();
         SetCurrentInstrument(-1);
+        surgeryUiController.CurrentSurgeryController.LineDrawn(line, instrument);
     }
 
     public void ShowIncorrect(List<List<Vector2>> points)

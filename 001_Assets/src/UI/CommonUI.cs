@@ -216,13 +216,13 @@ namespace UI
         /// </summary>
         public void ShowSurgeryCompleted(ExecutionResults executionResults)
         {
-            // After the results are shown, the new-surgery window is reset and all instrument
-            // selections are cleared.
+            // The instrument selections are cleared before the results mark the forgotten and excess
+            // tiles, and the new-surgery window is reset after them.
+            InstrumentsViewController.Instance.ResetAllSelections();
+
             SurgeryManager.Instance.ShowSurgeryEnded(executionResults);
 
             NewSurgeryWindowController.Instance.Init(false);
-
-            InstrumentsViewController.Instance.ResetAllSelections();
         }
 
         public void InventoryUsed(IEnumerable<Instrument> added, IEnumerable<Instrument> removed)
