@@ -23,7 +23,7 @@ namespace Tests
             var folder = Packages.Instruments(root);
             foreach (var directory in new[] { new InstrumentDirectory(folder), new InstrumentDirectory(Packages.Pack(folder)) })
             {
-                Assert.Equal(new[] { "hand", "scalpel", "scissors" }, directory.Instruments.Keys.OrderBy(k => k));
+                Assert.Equal(new[] { "clamp", "hand", "scalpel", "scissors" }, directory.Instruments.Keys.OrderBy(k => k));
                 Assert.Equal(2, directory.Types.Count);
                 var scalpel = directory.Instruments["scalpel"];
                 Assert.Equal("cut", scalpel.Type.Id);

@@ -17,6 +17,7 @@ namespace Tests
             "<Instrument Id='hand' Name='Рука' Type='hands'><ImageName>hand.png</ImageName><IconName>hand.png</IconName></Instrument>" +
             "<Instrument Id='scalpel' Name='Скальпель' Type='cut'><ImageName>scalpel.png</ImageName><IconName>scalpel.png</IconName><Description>Режет</Description></Instrument>" +
             "<Instrument Id='scissors' Name='Ножницы' Type='cut'><ImageName>scissors.png</ImageName><IconName>scissors.png</IconName></Instrument>" +
+            "<Instrument Id='clamp' Name='Зажим' Type='cut'><ImageName>scissors.png</ImageName><IconName>scissors.png</IconName></Instrument>" +
             "</Instruments></InstrumentDirectory>";
 
         public const string SurgeryXml =
