@@ -42,11 +42,13 @@ public class ApplicationCloseController : MonoBehaviour
         }
         else
         {
-            // On logout the Description layout is loaded and the close text is put back for the
-            // next time the dialog opens.
+            // On logout the Description layout is loaded, the dialog closes, the sign-in screen shows
+            // and the close text is put back for the next time the dialog opens.
             QuitWindowController.Instance.Yes.onClick.AddListener(() =>
             {
                 ScreenLoader.Instance.LoadScreen(Screens.Description);
+                QuitWindowController.Instance.SetActive(false);
+                CanvasSwitcher.Instance.EnableAutorization();
                 QuitWindowController.Instance.Message.text = messageForClose;
             });
 

@@ -219,6 +219,19 @@ public class AutorizationManager : MonoBehaviour
         // The controls stay locked until ShowError or OnEnable unlocks them, which blocks a second
         // submit while one is in progress.
         BlockUI();
+
+        // The credentials go to the sign-in service while the load bar runs.
+        LoadBarCanvasManager.Instance.StartCoroutineShowLoading();
+        string userName;
+        if (SignIn.SignInService.TrySignIn(Login, Password, out userName))
+        {
+            CommonManager.Instance.SetUsernameUI(userName);
+            CommonManager.Instance.ShowMenu();
+        }
+        else
+        {
+            ShowError(AutorizationError.LoginAndPass);
+        }
     }
 
     /// <summary>

@@ -113,6 +113,7 @@ internal static class Scene
         canvas.ErrorImage = Object("ErrorImage", canvas.transform);
         canvas.ErrorText = Label("ErrorText", canvas.transform, "");
         canvas.WaitText = Label("WaitText", canvas.transform, "Подождите...").gameObject;
+        canvas.WaitText.SetActive(false);
         Set(canvas, "closeButton", MakeButton("LoadBarClose", canvas.transform, "Закрыть"));
 
         var autorization = Make<AutorizationManager>("Autorization", canvas.transform);

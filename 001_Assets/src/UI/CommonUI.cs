@@ -451,6 +451,7 @@ namespace UI
         {
             TextMessageWindowController.Instance.SetText(text);
             TextMessageWindowController.Instance.SetActive(true);
+            TextMessageWindowController.Instance.BuyFullButtonSetActive(true);
         }
 
         //Перехват из CommonUI для показа хирургии
