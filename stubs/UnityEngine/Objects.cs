@@ -124,8 +124,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -148,8 +146,6 @@ namespace UnityEngine
             var p = new Vector3(localPosition.x + x * localScale.x, localPosition.y + y * localScale.y, localPosition.z + z * localScale.z);
             return parentTransform == null ? p : parentTransform.TransformPoint(p.x, p.y, p.z);
         }
-
-        public Vector3 TransformPoint(Vector3 p) => TransformPoint(p.x, p.y, p.z);
     }
 
     /// <summary>Every object's transform. Its rect is its size around its pivot; anchors are not laid out.</summary>
@@ -159,7 +155,7 @@ namespace UnityEngine
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(1, 1);
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        public Vector2 anchoredPosition => localPosition;
     }
 
     public class Behaviour : Component

@@ -12,7 +12,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
-    public enum KeyCode { None, Tab, Return, KeypadEnter, Escape, Space }
+    public enum KeyCode { None, Tab, Return, KeypadEnter }
 
     public static class Input
     {
@@ -75,8 +75,7 @@ namespace UnityEngine
 
     public static class Cursor
     {
-        public static Texture2D Current { get; private set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Current = texture; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     /// <summary>A camera that maps world to screen one to one.</summary>

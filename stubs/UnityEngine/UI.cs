@@ -25,8 +25,6 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        /// <summary>Whether a user can use it: shown and interactable.</summary>
-        public bool IsUsable => interactable && isActiveAndEnabled;
     }
 
     public class Button : Selectable
