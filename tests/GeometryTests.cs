@@ -17,6 +17,9 @@ namespace Tests
             Assert.Equal(2, open.Segments.Count);
             Assert.Equal(70, open.Length);
             Assert.Equal(P(30, 10), open[40]);
+            // A segment of length 0 gives its start point; a long one is measured without overflow.
+            Assert.Equal(P(7, 9), new PlainSegment(P(7, 9), P(7, 9))[0]);
+            Assert.Equal(56569, new PlainSegment(P(0, 0), P(40000, 40000)).Length);
 
             var closed = ClosedPolygon.MakeWith(new List<Point> { P(0, 0), P(30, 0), P(30, 40) });
             Assert.Equal(3, closed.Segments.Count);
@@ -31,10 +34,10 @@ namespace Tests
             Assert.Equal(25, Comparator.CheckCongruity(P(0, 0), P(3, 4)));
             // Against a plain segment the sampled points give the squared distance.
             Assert.Equal(9, Comparator.CheckCongruity(new PlainSegment(P(0, 0), P(10, 0)), P(5, 3)));
-            // Against a polygon the distance to its segments is taken.
+            // Against a polygon the squared distance to its segments is taken.
             var line = Polygon.MakeWith(new List<Point> { P(0, 0), P(100, 0) });
-            Assert.Equal(3, Comparator.CheckCongruity(line, P(50, 3)), 6);
-            Assert.Equal(5, Comparator.CheckCongruity(line, P(103, 4)), 6);
+            Assert.Equal(9, Comparator.CheckCongruity(line, P(50, 3)), 6);
+            Assert.Equal(25, Comparator.CheckCongruity(line, P(103, 4)), 6);
         }
 
         [Fact]

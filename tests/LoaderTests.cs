@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CutChecker.Common;
@@ -30,6 +31,7 @@ namespace Tests
                 Assert.Equal("Режет", scalpel.Description);
                 Assert.Equal(string.Empty, directory.Instruments["scissors"].Description);
                 Assert.Equal(3, scalpel.Image.ImageStream.Length);
+                Assert.Equal(3, scalpel.Icon.ImageStream.Length);
             }
             File.Delete(Path.Combine(folder, "scalpel.png"));
             Assert.Throws<DataException>(() => new InstrumentDirectory(folder));
@@ -44,6 +46,8 @@ namespace Tests
 
             var fromStream = SurgeryLoader.LoadSurgeryOperation(Packages.Pack(folder));
             var fromFolder = SurgeryLoader.LoadSurgeryOperation(folder).Convert();
+            // Operations are equal by id, and each to itself.
+            Assert.True(fromStream.Equals((object)fromFolder));
             foreach (var surgery in new[] { fromStream, fromFolder })
             {
                 Assert.Equal("test", surgery.Id);
@@ -86,6 +90,29 @@ namespace Tests
                 Assert.Equal(2, image.Options.Length);
                 Assert.Same(image.Options[0], image.RigthAnswer.Single());
                 Assert.Equal(2, image.Options[0].Image.ImageStream.Length);
+            }
+        }
+
+        [Fact]
+        public void DecimalsReadTheSameInAnyCulture()
+        {
+            var root = Packages.TempFolder();
+            LoadInstruments(root);
+            var folder = Packages.Surgery(root);
+            File.WriteAllText(Path.Combine(folder, "surgery.xml"), Packages.SurgeryXml.Replace("Value='100'", "Value='100.5'"));
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var point = (ClickPointAction)SurgeryLoader.LoadSurgeryOperation(folder).Convert().Stages[0].Actions[0];
+                Assert.Equal(100.5, point.AccuracyThreshold);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

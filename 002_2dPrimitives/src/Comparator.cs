@@ -29,7 +29,7 @@ namespace _2dPrimitives
 
             // The result is the squared distance, not the distance; callers take Math.Sqrt when
             // they need length. Example: (0,0) and (3,4) give 25.
-            var result = dX*dX + dY*dY;
+            var result = (double)dX*dX + (double)dY*dY;
 
             return result;
         }
@@ -51,11 +51,11 @@ namespace _2dPrimitives
 
             double result;
             // A Polygon is measured against its segments, which is exact; other lines use only the
-            // sampled points.
+            // sampled points. Both give the squared distance.
             var refPolygon = referenceLine as Polygon;
             if (refPolygon != null)
             {
-                result = GetMinDistance(receivedPoint, refPolygon);
+                result = Math.Pow(GetMinDistance(receivedPoint, refPolygon), 2);
             }
             else
             {
@@ -84,9 +84,8 @@ namespace _2dPrimitives
                 result += GetMinDistance(refPoints, point);
             }
 
-            // The sum covers Length + 1 points but is divided by Length; a line of length 0 gives
-            // a division by zero in double, i.e. infinity or NaN.
-            return result / receivedLineLength;
+            // The mean over the Length + 1 sampled points.
+            return result / (receivedLineLength + 1);
         }
 
         /// <summary>
@@ -107,7 +106,7 @@ namespace _2dPrimitives
                 // 100-unit segment gives divider 3 and samples at 0, 33.3 and 66.7. A zero-length
                 // segment gives divider 0, and the step becomes NaN but the inner loop does not
                 // run.
-                var divider = (ushort)Math.Ceiling(Math.Sqrt(dX * dX + dY * dY) / 40);
+                var divider = (ushort)Math.Ceiling(Math.Sqrt((double)dX * dX + (double)dY * dY) / 40);
 
                 var dx = dX / (double)divider;
                 var dy = dY / (double)divider;

@@ -28,9 +28,9 @@ namespace _2dPrimitives
                     throw new ArgumentOutOfRangeException();
                 }
 
-                // Position is a fraction of the rounded length. Length 0 makes it NaN for position
-                // 0, and the cast to ushort then gives an unspecified value.
-                var multiplyer = (double)position/Length;
+                // Position is a fraction of the rounded length; a segment of length 0 gives its
+                // start point.
+                var multiplyer = Length == 0 ? 0 : (double)position/Length;
 
                 // Interpolated coordinates are rounded back onto the integer grid of Point.
                 ushort x = (ushort)Math.Round(multiplyer * (B.X - A.X) + A.X);
@@ -48,8 +48,9 @@ namespace _2dPrimitives
             {
                 var dX = A.X - B.X;
                 var dY = A.Y - B.Y;
-                // The rounded Euclidean length. Example: (0,0) to (3,4) gives 5.
-                return (ushort) Math.Round(Math.Sqrt(dX * dX + dY * dY));
+                // The rounded Euclidean length, summed in double and capped at the ushort range.
+                // Example: (0,0) to (3,4) gives 5.
+                return (ushort) Math.Min(Math.Round(Math.Sqrt((double)dX * dX + (double)dY * dY)), ushort.MaxValue);
             }
         }
     }

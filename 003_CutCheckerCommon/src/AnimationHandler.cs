@@ -111,8 +111,8 @@ namespace CutChecker.Common
                 }
             }
 
-            // With no frames at all, the index here is -1 and the list indexer throws.
-            if (_lastFrameExposure.HasValue)
+            // With no frames at all there is no last frame to change.
+            if (_lastFrameExposure.HasValue && frames.Count != 0)
             {
                 var lastFrameIndex = frames.Count - 1;
                 Animation.Frame lastFrame = frames[lastFrameIndex];

@@ -113,6 +113,12 @@ namespace CutChecker.Common
                     throw new DataException(string.Format(lostFileMessage, imageName));
                 }
 
+                IFile iconFile;
+                if (!instrumetsData.TryGetFile(iconName, out iconFile))
+                {
+                    throw new DataException(string.Format(lostFileMessage, iconName));
+                }
+
                 var instrument = new Instrument
                 {
                     Id = instrumentElement.Attribute("Id").Value,
@@ -120,7 +126,7 @@ namespace CutChecker.Common
                     Type = type,
                     Description = description,
                     Image = new Image(imageFile),
-                    Icon = null
+                    Icon = new Image(iconFile)
                 };
 
                 // A duplicate instrument Id throws ArgumentException.

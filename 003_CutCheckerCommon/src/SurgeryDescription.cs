@@ -73,20 +73,19 @@ namespace CutChecker.Common
         public string Description { get; private set; }
 
         /// <summary>
-        /// Only a SurgeryDescription can be equal, so two plain identifiers with the same id are
-        /// not equal.
+        /// Any identifier, a description or an operation, is equal to one with the same id.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (!(obj is SurgeryDescription))
+            if (!(obj is SurgeryIdentifier))
             {
                 return false;
             }
 
-            return Equals((SurgeryDescription) obj);
+            return Equals((SurgeryIdentifier) obj);
         }
 
-        public bool Equals(SurgeryDescription other)
+        public bool Equals(SurgeryIdentifier other)
         {
             // Equality is by id alone; a null argument throws.
             return Id.Equals(other.Id);

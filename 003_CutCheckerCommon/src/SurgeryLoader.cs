@@ -491,11 +491,11 @@ namespace CutChecker.Common
             var path = LoadAttributeValue(animationElement, PathAttributeName);
             var frameRateDescription = LoadAttributeValue(animationElement, FrameRateAttributeName);
             var frameRate = frameRateDescription != null
-                ? Double.Parse(frameRateDescription)
+                ? Double.Parse(frameRateDescription, System.Globalization.CultureInfo.InvariantCulture)
                 : _generalAnimationFrameRate;
             var lastFrameExposureDescription = LoadAttributeValue(animationElement, LastFrameExposureAttributeName);
             double? lastFrameExposure = lastFrameExposureDescription != null
-                ? Double.Parse(lastFrameExposureDescription)
+                ? Double.Parse(lastFrameExposureDescription, System.Globalization.CultureInfo.InvariantCulture)
                 : (double?)null;
             Dictionary<string, double> exposures = null;
             // Child elements, of any name, are treated as per-frame exposures keyed by their Name
@@ -508,9 +508,9 @@ namespace CutChecker.Common
                 foreach (var frameElement in frameElements)
                 {
                     var name = LoadAttributeValue(frameElement, NameAttributeName);
-                    // Double.Parse here and above uses the current culture, so the decimal
-                    // separator in the file must match it.
-                    var frameExposure = Double.Parse(LoadAttributeValue(frameElement, FrameExposureAttributeName));
+                    // Double.Parse here and above uses the invariant culture, so the decimal
+                    // separator in the file is a dot on any machine.
+                    var frameExposure = Double.Parse(LoadAttributeValue(frameElement, FrameExposureAttributeName), System.Globalization.CultureInfo.InvariantCulture);
                     exposures.Add(name, frameExposure);
                 }
             }
@@ -605,7 +605,7 @@ namespace CutChecker.Common
             var valueDescription = LoadValue(rootElement, elementName, ValueAttributeName);
             if (valueDescription != null)
             {
-                var value = Double.Parse(valueDescription);
+                var value = Double.Parse(valueDescription, System.Globalization.CultureInfo.InvariantCulture);
                 return value;
             }
             return null;
