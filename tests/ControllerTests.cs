@@ -125,5 +125,26 @@ namespace Tests
             Assert.Equal(new[] { "scalpel" }, results.ForgottenInstruments.Select(i => i.Id));
             Assert.Equal(new[] { "clamp" }, results.ExcessInstruments.Select(i => i.Id));
         }
+
+        [Fact]
+        public void EveryAlternativeIsNoExcessAndMoveBackLeavesTheEmptyLastStage()
+        {
+            var instruments = new InstrumentDirectory(Packages.Instruments(Packages.TempFolder())).Instruments;
+            ExecutionLog.Initialize(instruments);
+            var three = new[] { instruments["scalpel"], instruments["scissors"], instruments["clamp"] };
+            var first = new ClickPointAction("p1", "", three, new[] { new Point(1, 1) }, 1, null, null);
+            var second = new ClickPointAction("p2", "", three, new[] { new Point(2, 2) }, 1, null, null);
+            var stages = new[] { new Stage("a", null, new List<Action> { first, second }), new Stage("b", null, new List<Action>()) };
+
+            var log = new ExecutionLog(new SurgeryIdentifier("s", "s", "s"), stages, SurgeryControllerMode.Exercise);
+            log.InstrumentsAddedFirstTime(new[] { instruments["scalpel"], instruments["clamp"] });
+            Assert.Empty(log.ExcessInstruments);
+
+            var enumerator = new ActionEnumeratior(stages);
+            Assert.True(enumerator.MoveNext() && enumerator.MoveNext());
+            Assert.False(enumerator.MoveNext());
+            Assert.True(enumerator.MoveBack());
+            Assert.Same(second, enumerator.Current);
+        }
     }
 }

@@ -151,9 +151,10 @@ namespace CutChecker.Core
         {
             int prevousActionIndex = _currentActionIndex - 1;
 
-            // When there is no current stage, this also moves to the stage before the current
-            // index; from the reset state, index -2 is below zero and the method returns false.
-            if (prevousActionIndex < 0 || _currentStage == null)
+            // When there is no current stage, or it is an empty one that MoveNext went past the
+            // end into, this also moves to the stage before the current index; from the reset
+            // state, index -2 is below zero and the method returns false.
+            if (prevousActionIndex < 0 || _currentStage == null || _currentStage.Actions.Count == 0)
             {
                 do
                 {

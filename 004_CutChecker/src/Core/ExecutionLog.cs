@@ -207,11 +207,10 @@ namespace CutChecker.Core
                     // no instruments.
                     required.Add(instruments[0]);
 
-                    // A second instrument is optional; lists longer than two contribute only their
-                    // first entry.
-                    if (instruments.Length == 2)
+                    // The other acceptable instruments are optional alternatives.
+                    for (int i = 1; i < instruments.Length; i++)
                     {
-                        additional.Add(instruments[1]);
+                        additional.Add(instruments[i]);
                     }
                 }
             }
