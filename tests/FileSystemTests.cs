@@ -20,6 +20,10 @@ namespace Tests
             Assert.True(folder.TryGetFile("a.txt", out var file));
             Assert.Equal("abc", new StreamReader(file.Stream).ReadToEnd());
             Assert.False(folder.TryGetFile("b.txt", out _));
+            // A file written after the listing is found all the same.
+            System.IO.File.WriteAllText(Path.Combine(root, "c.txt"), "c");
+            Assert.True(folder.TryGetFile("c.txt", out var later));
+            Assert.Equal("c", new StreamReader(later.Stream).ReadToEnd());
             Assert.True(folder.TryGetDirectory("sub", out var sub));
             Assert.Equal("sub", sub.Name);
             Assert.False(folder.TryGetDirectory("none", out _));
@@ -33,6 +37,10 @@ namespace Tests
             var big = Enumerable.Range(0, 70000).Select(i => (byte)i).ToArray();
             volume.AddFile("top.bin", new MemoryStream(new byte[] { 1, 2, 3 }), 3);
             volume.AddFile("dir/sub/big.bin", new MemoryStream(big), (ulong)big.Length);
+            volume.AddFile("dir/noext", new MemoryStream(new byte[] { 4 }), 1);
+            // A file already read to its end is written whole.
+            Assert.True(volume.TryGetFile("top.bin", out var readBefore));
+            ReadAll(readBefore.Stream);
             var image = new MemoryStream();
             volume.WriteToImage(image);
             image.Position = 0;
@@ -46,6 +54,13 @@ namespace Tests
             Assert.True(sub.TryGetFile("big.bin", out var file));
             Assert.Equal("dir/sub/big.bin", file.Path.Replace('\\', '/'));
             Assert.Equal(big, ReadAll(file.Stream));
+            Assert.True(dir.TryGetFile("noext", out var noext));
+            Assert.Equal(new byte[] { 4 }, ReadAll(noext.Stream));
+
+            // A record that declares more data than the image holds keeps only what is there.
+            var truncated = new MemoryStream(new byte[] { 3, 0, (byte)'a', (byte)'.', (byte)'b', 10, 0, 0, 0, 7, 8, 9 });
+            Assert.True(Volume.CreateFromImage(truncated).TryGetFile("a.b", out var part));
+            Assert.Equal(new byte[] { 7, 8, 9 }, ReadAll(part.Stream));
         }
 
         [Fact]
@@ -58,6 +73,7 @@ namespace Tests
             Assert.Equal(2, block.Read(buffer, 0, 5));
             Assert.Equal(new byte[] { 13, 14 }, buffer.Take(2));
             Assert.Equal(0, block.Read(buffer, 0, 5));
+            Assert.Equal(10, block.Seek(0, SeekOrigin.End));
             Assert.Throws<System.InvalidOperationException>(() => block.Seek(11, SeekOrigin.Begin));
             Assert.Throws<System.InvalidOperationException>(() => block.Write(buffer, 0, 1));
         }

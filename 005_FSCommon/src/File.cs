@@ -19,7 +19,7 @@ namespace FSCommon
 			}
 			else
 			{
-				throw new DirectoryNotFoundException(filePath);
+				throw new FileNotFoundException(filePath, filePath);
 			}
 		}
 
@@ -27,16 +27,19 @@ namespace FSCommon
 		{
 			get
 			{
-				if (_stream == null || !_stream.IsAlive || !((FileStream) _stream.Target).CanRead)
+				// The target is read once into a strong reference, so a collection cannot take it
+				// between the check and the return.
+				var stream = _stream == null ? null : (FileStream) _stream.Target;
+				if (stream == null || !stream.CanRead)
 				{
 					// FileShare.ReadWrite lets other writers keep the file open while this
 					// read-only stream exists.
-					var stream = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+					stream = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 					// Weak reference with trackResurrection: an unreferenced stream may be
 					// collected, and the next get opens a fresh one.
 					_stream = new WeakReference(stream, true);
 				}
-				return (FileStream)_stream.Target;
+				return stream;
 			}
 		}
 
@@ -62,9 +65,10 @@ namespace FSCommon
 		{
 			if (_stream != null)
 			{
-				if (_stream.IsAlive)
+				var stream = (FileStream)_stream.Target;
+				if (stream != null)
 				{
-					((FileStream)_stream.Target).Dispose();
+					stream.Dispose();
 				}
 				// Once cleared, the next Stream access reopens the file.
 				_stream = null;

@@ -118,11 +118,12 @@ namespace FSCommon
 			}
 			else
 			{
-				// A file that exists on disk but not in the cached list throws instead of
-				// returning false.
+				// A file that exists on disk but not in the cached list is returned as it is,
+				// without joining the list.
 				if (System.IO.File.Exists(path))
 				{
-					throw new Exception("Alarm !!!");
+					file = new File(path);
+					return true;
 				}
 				file = null;
 				return false;

@@ -100,9 +100,8 @@ namespace MemFS
 					newPosition = _position;
 					break;
 				case SeekOrigin.End:
-					// End is taken as the last byte, not one past it, so Seek(0, End) lands at
-					// length - 1.
-					newPosition = _length - 1;
+					// End is one past the last byte, so Seek(0, End) lands at length.
+					newPosition = _length;
 					break;
 				default:
 					newPosition = 0;

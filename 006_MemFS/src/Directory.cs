@@ -48,8 +48,11 @@ namespace MemFS
 		public File AddFile(string name, Stream data, ulong dataLength)
 		{
 			var entityName = new EntityName(name);
-			// The data is appended to the shared buffer before the name is checked, so a duplicate
-			// name throws on Add below after the bytes are already stored.
+			// A duplicate name is refused before its data is appended to the shared buffer.
+			if (_files.ContainsKey(entityName))
+			{
+				throw new ArgumentException(string.Format("Файл {0} уже есть в папке.", name), "name");
+			}
 			var stream = _root.AddData(data, dataLength);
 
 			var file = new File(entityName, this, stream);

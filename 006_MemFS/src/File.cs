@@ -46,8 +46,8 @@ namespace MemFS
 			byte[] lengthBytes = BitConverter.GetBytes(streamLength);
 			imageStream.Write(lengthBytes, 0, lengthBytes.Length);
 
-			// The block stream reads from its own position, so this copies from wherever the
-			// stream was last left rather than from its start.
+			// The block stream reads from its own position, so it is moved to its start first.
+			_stream.Seek(0, SeekOrigin.Begin);
 			streamHelper.CopyFromStreamToStream(_stream, imageStream, streamLength);
 		}
 

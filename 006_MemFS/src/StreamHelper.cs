@@ -57,14 +57,13 @@ namespace MemFS
 
 			long bytesWrited = 0;
 
-			// The short path does a single Read and writes bytesToRead bytes even when fewer were
-			// read.
+			// The short path does a single Read and writes only the bytes that it read.
 			if (dataLength <= maxBufferSize)
 			{
 				var bytesToRead = (int) dataLength;
 				
 				bytesWrited = readStream.Read(_buffer, 0, bytesToRead);
-				writeStream.Write(_buffer, 0, bytesToRead);
+				writeStream.Write(_buffer, 0, (int) bytesWrited);
 			}
 			else
 			{

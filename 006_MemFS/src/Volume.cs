@@ -201,10 +201,10 @@ namespace MemFS
 			string[] pathParts = path.Split(new[] {'\\', '/'});
 
 			string[] pathPartsWithoutEntityName;
-			// A last segment is treated as a file name only if it has an extension; otherwise
-			// fileName stays null and the whole path is made into folders, so AddFile then fails
-			// on the null name.
-			if (Path.HasExtension(path))
+			// A last segment is the file name, with or without an extension; a path that ends in a
+			// separator leaves fileName null and the whole path is made into folders, so AddFile
+			// then fails on the null name.
+			if (!string.IsNullOrEmpty(pathParts[pathParts.Length - 1]))
 			{
 				var pathPartsWithoutEntityNameLength = pathParts.Length - 1;
 
