@@ -119,6 +119,11 @@ namespace Tests
             Assert.Contains("tray Ранорасширитель\nimage Field: 101x101", shows[2]);
             Assert.Contains("text ExcessCount: 1", shows[3]);
             Assert.Contains("tray Ранорасширитель (excess, locked)", shows[3]);
+
+            // Taking off a tile added after the suggested instrument leaves that one chosen.
+            var chosen = Shows("click Introductory\nclick StartButton\nclick scalpel\nclick forceps\nclick InventoryContinue\n" + Point + Incision + Area + Questions +
+                "click HelpButton\nclick InventoryButton\nclick scissors\nclick InventoryButton\nclick retractor\nclick Ранорасширитель\nclick InventoryContinue\nshow\n")[1];
+            Assert.Contains("tray Пинцет\ntray Ножницы (selected)", chosen);
         }
 
         [Fact]

@@ -25,6 +25,11 @@ public class DebugWriter : MonoBehaviour
         Application.logMessageReceived += Log;
     }
 
+    void OnDisable()
+    {
+        Application.logMessageReceived -= Log;
+    }
+
     void Log(string logStr, string stackTrace, LogType type)
     {
         output = logStr;

@@ -85,7 +85,8 @@ public class InstrumentGroupController : MonoBehaviour
         //размер панели группы
         Vector2 panelSize = panelRect.rect.size;
         //кол-во инструментов в строке
-        int ins = (int)(panelSize.x / gridLayoutGroup.cellSize.x);
+        // Each cell after the first also takes the spacing; a row holds at least one cell.
+        int ins = Mathf.Max(1, (int)((panelSize.x + gridLayoutGroup.spacing.x) / (gridLayoutGroup.cellSize.x + gridLayoutGroup.spacing.x)));
         //кол-во строк в таблице
         int countRow = instruments.Count / ins;
         // Rounds up. For example 7 items with 3 per row give 3 rows.

@@ -163,13 +163,13 @@ public class InstrumentsViewController : MonoBehaviour
                         instrumentItems.RemoveAt(currentItem);
 
                         // Tiles after a removed one shift down by one. For example, removing index
-                        // 1 while the last added is 3 makes it 2. The decrement also runs when the
-                        // removed tile comes after the last added one.
+                        // 1 while the last added is 3 makes it 2. A tile removed after the last
+                        // added one leaves it where it is.
                         if (currentItem == lastAddedInstrumentIndex)
                         {
                             lastAddedInstrumentIndex = -1;
                         }
-                        else
+                        else if (currentItem < lastAddedInstrumentIndex)
                         {
                             lastAddedInstrumentIndex--;
                         }

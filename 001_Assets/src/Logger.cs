@@ -23,7 +23,7 @@ public class Logger : CutChecker.Core.ILogger
     /// <summary>
     /// Вывести сообщение об ошибке
     /// </summary>
-    public void Error(string message, Exception exception) => this.Error(message);
+    public void Error(string message, Exception exception) => this.Error(message + Environment.NewLine + exception);
 
     /// <summary>
     /// Включен ли режим Debug

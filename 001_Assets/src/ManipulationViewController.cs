@@ -95,6 +95,11 @@ public class ManipulationViewController : MonoBehaviour
             return;
         }
 
+        // A stored texture that was never shown is released before it is replaced.
+        if (this.texture != panelImage.texture)
+        {
+            Destroy(this.texture);
+        }
         this.texture = texture;
 
         // While an animation is playing, the texture is only stored. It is shown when playback
@@ -108,9 +113,12 @@ public class ManipulationViewController : MonoBehaviour
 
     public void ShowBackgroundTexture()
     {
-        // The previous background is destroyed, so a texture passed in here must not be shared
-        // elsewhere.
-        Destroy(panelImage.texture);
+        // The previous background is destroyed, unless it is the one shown again, so a texture
+        // passed in here must not be shared elsewhere.
+        if (panelImage.texture != texture)
+        {
+            Destroy(panelImage.texture);
+        }
         panelImage.texture = texture;
     }
 

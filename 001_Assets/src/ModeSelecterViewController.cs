@@ -164,9 +164,12 @@ public class ModeSelecterViewController : MonoBehaviour
 
         SetModes();
 
-        // Listeners are added again on every OnEnable and never removed, so after n enables each
-        // toggle change runs SetModes n times. The toggle value is ignored, so turning a toggle
-        // off also selects its mode.
+        // The listeners of an earlier enable are removed first, so each toggle change runs
+        // SetModes once. The toggle value is ignored, so turning a toggle off also selects its
+        // mode.
+        exerciseToggle.onValueChanged.RemoveAllListeners();
+        checkToggle.onValueChanged.RemoveAllListeners();
+        introductoryToggle.onValueChanged.RemoveAllListeners();
         exerciseToggle.onValueChanged.AddListener((bool a) =>
         {
             exercise = true;

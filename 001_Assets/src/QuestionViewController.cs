@@ -220,10 +220,7 @@ public class QuestionViewController : MonoBehaviour
 
         // The vertical layout is used only for four text answers. For two answers the buttons are
         // placed by hand at ±2/3 of their width from the centre.
-        if (options.Length == 4)
-        {
-            verticalLayoutGroup.enabled = true;
-        }
+        verticalLayoutGroup.enabled = options.Length == 4;
 
         ErrorBackgroundController.Instance.Disable();
         QuestionText.text = question;

@@ -59,6 +59,7 @@ public class SurgeryItemListController : MonoBehaviour
             Destroy(s);
         }
         surgeryButtonList.Clear();
+        currentSurgeryNumber = -1;
     }
 
     // Инициализация элементов
@@ -78,8 +79,8 @@ public class SurgeryItemListController : MonoBehaviour
             surgeryButtonList.Add(itemGO);
             itemGO.GetComponent<Button>().onClick.AddListener(() =>
             {
-                // Resets the previous item's sprite. currentSurgeryNumber is not reset by Clear,
-                // so after a new list is set it can point past the new list's end.
+                // Resets the previous item's sprite. Clear resets currentSurgeryNumber, so it
+                // always points into the current list.
                 if (currentSurgeryNumber >= 0)
                 {
                     surgeryButtonList[currentSurgeryNumber].GetComponent<Image>().sprite = ItemUnselect;

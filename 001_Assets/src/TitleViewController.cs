@@ -12,7 +12,8 @@ public class TitleViewController : MonoBehaviour
     private void OnEnable()
     {
         CommonManager.Instance.SetTitleViewController(this);
-        text = Title.GetComponentInChildren<Text>();
+        // The title may be hidden at this point, so inactive children are searched too.
+        text = Title.GetComponentInChildren<Text>(true);
     }
 
     /// <summary>

@@ -78,6 +78,8 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => Tree().SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
+        /// <summary>The lookups here always include inactive objects.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => Tree().SelectMany(g => g.components.OfType<T>()).ToArray();
 
         /// <summary>This object and all below it, depth first.</summary>
@@ -188,6 +190,8 @@ namespace UnityEngine
             }
             return Engine.StartCoroutine(this, routine);
         }
+
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class WaitForSeconds
@@ -266,6 +270,8 @@ namespace UnityEngine
             Step(r);
             return new Coroutine();
         }
+
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.Owner == owner);
 
         private static void Step(Routine r)
         {

@@ -128,6 +128,8 @@ namespace UI
 
 			SurgeryManager.Instance.DisableTextHelp ();
 			ErrorBackgroundController.Instance.Disable();
+			// An error flash still pending would clear this new stroke, so it is stopped.
+			StopAllCoroutines();
 			SetLineColor(Color.blue);
 			points = new List<Vector2>();
 			count = 0;
