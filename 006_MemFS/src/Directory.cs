@@ -64,6 +64,10 @@ namespace MemFS
 		public File AddFile(string name, Action<Stream> writeToStream)
 		{
 			var entityName = new EntityName(name);
+			if (_files.ContainsKey(entityName))
+			{
+				throw new ArgumentException(string.Format("Файл {0} уже есть в папке.", name), "name");
+			}
 			var stream = _root.AddData(writeToStream);
 
 			var file = new File(entityName, this, stream);
