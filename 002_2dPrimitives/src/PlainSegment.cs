@@ -28,9 +28,9 @@ namespace _2dPrimitives
                     throw new ArgumentOutOfRangeException();
                 }
 
-                // Position is a fraction of the rounded length; a segment of length 0 gives its
-                // start point.
-                var multiplyer = Length == 0 ? 0 : (double)position/Length;
+                // Position is a fraction of the rounded length; position 0 is the start point, also
+                // on a segment of length 0.
+                var multiplyer = position == 0 ? 0 : (double)position/Length;
 
                 // Interpolated coordinates are rounded back onto the integer grid of Point.
                 ushort x = (ushort)Math.Round(multiplyer * (B.X - A.X) + A.X);

@@ -47,12 +47,7 @@ namespace MemFS
 
 		public File AddFile(string name, Stream data, ulong dataLength)
 		{
-			var entityName = new EntityName(name);
-			// A duplicate name is refused before its data is appended to the shared buffer.
-			if (_files.ContainsKey(entityName))
-			{
-				throw new ArgumentException(string.Format("Файл {0} уже есть в папке.", name), "name");
-			}
+			var entityName = NewFileName(name);
 			var stream = _root.AddData(data, dataLength);
 
 			var file = new File(entityName, this, stream);
@@ -63,17 +58,26 @@ namespace MemFS
 
 		public File AddFile(string name, Action<Stream> writeToStream)
 		{
-			var entityName = new EntityName(name);
-			if (_files.ContainsKey(entityName))
-			{
-				throw new ArgumentException(string.Format("Файл {0} уже есть в папке.", name), "name");
-			}
+			var entityName = NewFileName(name);
 			var stream = _root.AddData(writeToStream);
 
 			var file = new File(entityName, this, stream);
 			_files.Add(file.EntityName, file);
 
 			return file;
+		}
+
+		/// <summary>
+		/// A duplicate name is refused before its data is appended to the shared buffer.
+		/// </summary>
+		private EntityName NewFileName(string name)
+		{
+			var entityName = new EntityName(name);
+			if (_files.ContainsKey(entityName))
+			{
+				throw new ArgumentException(string.Format("Файл {0} уже есть в папке.", name), "name");
+			}
+			return entityName;
 		}
 
 		public bool TryGetDirectory(string name, out Directory directory)
