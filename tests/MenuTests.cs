@@ -6,7 +6,7 @@ namespace Tests
     /// <summary>Jobs 1 to 4 through the host, each in a process of its own.</summary>
     public class MenuTests
     {
-        public static string Shipped(string name) => Path.Combine(Run.Root, "001_Assets", "Resources", "packages", name);
+        public static string Shipped(string name) => Path.Combine(Run.Root, "Assets", "Resources", "packages", name);
 
         /// <summary>A data folder whose packages folder holds the given packages (name, source file).</summary>
         public static string DataFolder(params (string Name, string Source)[] packages)

@@ -10,7 +10,7 @@ namespace Tests
         [Fact]
         public void ShippedSourcesPackIntoPackagesTheLoadersRead()
         {
-            var content = Path.Combine(Run.Root, "001_Assets", "Resources", "content");
+            var content = Path.Combine(Run.Root, "Assets", "Resources", "content");
             var temp = Packages.TempFolder();
             var instrumentsPak = Path.Combine(temp, "instruments.pak");
             var operationPak = Path.Combine(temp, "appendectomy.pak");

@@ -1,4 +1,4 @@
-// The host: does what the Unity engine does for 001_Assets here. It builds the scene's objects
+// The host: does what the Unity engine does for Assets here. It builds the scene's objects
 // (Scene.cs), starts them (MainLoader last), runs the frames and plays a user's input from standard
 // input, one command a line (see the README). `show` prints what a user would see.
 using System;
@@ -44,8 +44,8 @@ internal static class Program
     private static string FindAssets()
     {
         for (var dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-            if (Directory.Exists(Path.Combine(dir, "001_Assets"))) return Path.Combine(dir, "001_Assets");
-        return "001_Assets";
+            if (Directory.Exists(Path.Combine(dir, "Assets"))) return Path.Combine(dir, "Assets");
+        return "Assets";
     }
 
     private static void Frame() => Engine.Frame(FrameTime);

@@ -1,4 +1,4 @@
-// The host's part of a Unity scene: the objects that the scripts of 001_Assets look up, with their
+// The host's part of a Unity scene: the objects that the scripts of Assets look up, with their
 // fields set as a scene would hold them, and the templates (prefabs) their Instantiate calls copy.
 using System.Reflection;
 using UI;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not the engine itself): the event system pieces that 001_Assets
+// Stand-in for the Unity engine (not the engine itself): the event system pieces that Assets
 // uses. The host delivers pointer events and selection.
 namespace UnityEngine.EventSystems
 {

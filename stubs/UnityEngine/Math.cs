@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the engine itself): the value types and math helpers that the
-// scripts of 001_Assets use.
+// scripts of Assets use.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the engine itself): objects, components, the transform tree,
-// activation and the life-cycle calls (Awake, OnEnable, OnDisable, Start) that 001_Assets relies on.
+// activation and the life-cycle calls (Awake, OnEnable, OnDisable, Start) that Assets relies on.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the engine itself): time, input, screen, application, log,
-// cursor, camera, immediate-mode GUI, events, textures and line renderers, as 001_Assets calls them.
+// cursor, camera, immediate-mode GUI, events, textures and line renderers, as Assets calls them.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not the engine itself): the uGUI components that 001_Assets uses.
+// Stand-in for the Unity engine (not the engine itself): the uGUI components that Assets uses.
 // Nothing is drawn; the host reads their state to print what is on screen.
 namespace UnityEngine.UI
 {
