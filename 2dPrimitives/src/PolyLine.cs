@@ -77,7 +77,7 @@ namespace _2dPrimitives
                 var length = _segments.Sum(segment => segment.Length);
                 // The sum is an int, so lines longer than the ushort range are rejected instead of
                 // wrapping.
-                if (length > 65535)
+                if (length > ushort.MaxValue)
                 {
                     throw new InvalidCastException();
                 }

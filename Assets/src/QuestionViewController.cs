@@ -300,7 +300,7 @@ public class QuestionViewController : MonoBehaviour
             }
             else {
                 var imageRect = answerList[rotatedIndex].GetComponent<Image>();
-                imageRect.color = new Color(0, 1, 0, 1);
+                imageRect.color = Color.green;
             }
         }
     }

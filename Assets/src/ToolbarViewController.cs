@@ -201,7 +201,7 @@ public class ToolbarViewController : MonoBehaviour
         InventoryBack.gameObject.SetActive(true);
 
         Color startColor = new Color(0, 0, 0, 0);
-        Color targetColor = new Color(0, 1, 0, 1);
+        Color targetColor = Color.green;
         float t = 0;
 
         // Loops until inventoryIsOpen becomes true; each extra call starts another coroutine
