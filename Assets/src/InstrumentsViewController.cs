@@ -362,7 +362,7 @@ public class InstrumentsViewController : MonoBehaviour
         foreach (Instrument instrument in instruments)
         {
             // The hand is compared by reference and never gets a status icon.
-            if ((object)instrument == (object)SurgeryManager.Instance.Hand)
+            if (instrument == SurgeryManager.Instance.Hand)
                 continue;
             int index = SurgeryManager.Instance.SelectedInstrumentList.IndexOf(instrument);
             if (index >= 0)
@@ -392,7 +392,7 @@ public class InstrumentsViewController : MonoBehaviour
     {
         foreach (Instrument instrument in instruments)
         {
-            if ((object)instrument == (object)SurgeryManager.Instance.Hand)
+            if (instrument == SurgeryManager.Instance.Hand)
                 continue;
             int index = SurgeryManager.Instance.SelectedInstrumentList.IndexOf(instrument);
             if (index >= 0)

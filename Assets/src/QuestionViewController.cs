@@ -232,7 +232,7 @@ public class QuestionViewController : MonoBehaviour
 
         for (int i = 0; i < rotateTextOptions.Length; i++)
         {
-            var answerGO = (GameObject) Instantiate(TextAnswerButtonPrefab);
+            var answerGO = Instantiate(TextAnswerButtonPrefab);
             var rectTransform = answerGO.GetComponent<RectTransform>();
             var text = answerGO.GetComponentInChildren<Text>();
             text.text = rotateTextOptions[i];

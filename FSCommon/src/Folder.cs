@@ -37,7 +37,7 @@ namespace FSCommon
 		IEnumerable<IFile> IDirectory.Files
 		{
 			// Yields the same cached File instances as the public Files property.
-			get { return Files.Select(x => x as IFile); }
+			get { return Files; }
 		}
 
 		public IEnumerable<File> Files

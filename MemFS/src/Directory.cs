@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using FSCommon;
 
 namespace MemFS
@@ -136,9 +135,7 @@ namespace MemFS
 
 		IEnumerable<IFile> IDirectory.Files
 		{
-			// The cast is needed because IEnumerable<File> is not converted to IEnumerable<IFile>
-			// without covariance support.
-			get { return Files.Select(file => (IFile) file); }
+			get { return Files; }
 		}
 
 		bool IDirectory.TryGetDirectory(string name, out IDirectory directory)

@@ -301,10 +301,10 @@ namespace UI
 
                 foreach (var segment in polyline.Segments)
                 {
-                    listOfPoints.Add(new Vector2(segment.A.X, (float)segment.A.Y));
+                    listOfPoints.Add(new Vector2(segment.A.X, segment.A.Y));
                 }
 
-                listOfPoints.Add(new Vector2(polyline.Segments.Last().B.X, (float)polyline.Segments.Last().B.Y));
+                listOfPoints.Add(new Vector2(polyline.Segments.Last().B.X, polyline.Segments.Last().B.Y));
 
                 storage.Add(listOfPoints);
             }
@@ -323,7 +323,7 @@ namespace UI
             {                                
                 var listOfPoints = new List<Vector2>();
 
-                listOfPoints.Add(new Vector2((float)item.X, (float)item.Y));
+                listOfPoints.Add(new Vector2(item.X, item.Y));
 
                 storage.Add(listOfPoints);
             }

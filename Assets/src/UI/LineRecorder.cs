@@ -329,7 +329,7 @@ namespace UI
 				}
 
 				if (lineCount > 0) {
-					var helpLineGO = (GameObject)Instantiate (HelpLineBackgroundPrefab);
+					var helpLineGO = Instantiate (HelpLineBackgroundPrefab);
 					helpLineGO.transform.parent = transform;
 					helpLineRenderer = helpLineGO.GetComponent<LineRenderer> ();
 					SetHelpLineColor (Color.green, helpLineRenderer);

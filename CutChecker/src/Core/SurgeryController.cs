@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CutChecker.Common;
 using _2dPrimitives;
-using Action = CutChecker.Common.Action;
 
 namespace CutChecker.Core
 {
@@ -129,7 +128,7 @@ namespace CutChecker.Core
             var manipulation = _enumerator.CurrentManipulation;
             // This defaults to Click. Any action type not listed below is shown as a click.
             ManipulationType manipulationType = ManipulationType.Click;
-            switch (((Action)manipulation).Type)
+            switch (manipulation.Type)
             {
                 case ActionType.ClickPointAction:
                 case ActionType.ClickAreaAction:
@@ -165,7 +164,7 @@ namespace CutChecker.Core
             // Если правильный, то проверяем действие
             if (isInstrumentTrue)
             {
-                switch (((Action)manipulation).Type)
+                switch (manipulation.Type)
                 {
                     case ActionType.DrawLineAction:
                     // A line action cannot be answered by a click. Reaching this case means the UI
@@ -178,7 +177,7 @@ namespace CutChecker.Core
                         acuracy = CheckClickAreaAction(point);
                         break;
                 }
-                if (_log.IsVerbose && ((Action)manipulation).Type != ActionType.ClickAreaAction)
+                if (_log.IsVerbose && manipulation.Type != ActionType.ClickAreaAction)
                     _log.DebugFormat("Manipulation accurasy is {0:F4} threshold is {1}.", acuracy, manipulation.AccuracyThreshold);
             }
             else
@@ -186,11 +185,11 @@ namespace CutChecker.Core
             // Условие успешного клика
             bool isClickSuccessfull = isInstrumentTrue && acuracy <= manipulation.AccuracyThreshold;
             // Запоминаем попытку
-            ActionIdentifier identifier = new ActionIdentifier(currentAction.Id, ((Action)manipulation).Type);
+            ActionIdentifier identifier = new ActionIdentifier(currentAction.Id, manipulation.Type);
             Attempt attempt;
             // Area clicks are logged as a plain pass/fail, because their accuracy is only the 0 or
             // MaxValue marker. Point clicks keep the measured accuracy and the threshold.
-            if (((Action)manipulation).Type == ActionType.ClickAreaAction)
+            if (manipulation.Type == ActionType.ClickAreaAction)
                 attempt = new Attempt(identifier, isClickSuccessfull, _wasPromptRequested, !isInstrumentTrue);
             else
                 attempt = new Attempt(identifier, acuracy, manipulation.AccuracyThreshold, _wasPromptRequested, !isInstrumentTrue);
@@ -243,7 +242,7 @@ namespace CutChecker.Core
             // Если правильный, то проверяем действие
             if (isInstrumentTrue)
             {
-                switch (((Action)manipulation).Type)
+                switch (manipulation.Type)
                 {
                     case ActionType.ClickPointAction:
                     // A click action cannot be answered by a drawn line. This mirrors the guard in
@@ -264,7 +263,7 @@ namespace CutChecker.Core
             // Условие успешного клика
             bool isClickSuccessfull = isInstrumentTrue && acuracy <= manipulation.AccuracyThreshold;
             // Запоминаем попытку
-            Attempt attempt = new Attempt(new ActionIdentifier(currentAction.Id, ((Action)manipulation).Type), acuracy, manipulation.AccuracyThreshold, _wasPromptRequested, !isInstrumentTrue);
+            Attempt attempt = new Attempt(new ActionIdentifier(currentAction.Id, manipulation.Type), acuracy, manipulation.AccuracyThreshold, _wasPromptRequested, !isInstrumentTrue);
             _executionLog.AddAttempt(attempt);
             if (isClickSuccessfull)
             {
