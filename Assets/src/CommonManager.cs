@@ -145,7 +145,7 @@ public class CommonManager
     }
 
     /// <summary>
-    /// Play mode always overrides the request, so the help button is never active there.
+    /// Check mode always overrides the request, so the help button is never active there.
     /// </summary>
     public void SetHelpAccess(bool accessMode)
     {

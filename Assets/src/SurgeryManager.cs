@@ -348,10 +348,10 @@ public class SurgeryManager
     /// </summary>
     public void SetInstruments(List<Instrument> instruments)
     {
-        foreach (var INST in instruments)
+        foreach (var instrument in instruments)
         { 
-            if (INST.Id.Equals("hand")) {
-                this.Hand = INST;
+            if (instrument.Id.Equals("hand")) {
+                this.Hand = instrument;
                 instruments.Remove(Hand);
                 break;
             }
@@ -488,7 +488,7 @@ public class SurgeryManager
     }
 
     /// <summary>
-    /// No help is given in Play mode.
+    /// No help is given in Check mode.
     /// </summary>
     public void GetHelp()
     {

@@ -246,8 +246,8 @@ namespace UI
 			while (x <= r) 
 			{
 				float y = -Mathf.Sqrt (r2 - x * x);
-				float yyy = -y;
-				while (y <= yyy) {
+				float yMax = -y;
+				while (y <= yMax) {
 					positions.Add(circleCenter + new Vector3(x, y, 0));
 					y += step;
 				}

@@ -115,7 +115,7 @@ namespace Assets.Scripts.Data
         }
 
         /// <summary>
-        /// Opening the menu always resets the mode to Training.
+        /// Opening the menu always resets the mode to Exercise.
         /// </summary>
         public void Show()
         {
