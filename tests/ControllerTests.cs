@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rules the operation's jobs rest on: help per mode, attempts per step, instruments, step order.</summary>
+    /// <summary>The rules an operation rests on: help per mode, attempts per step, instruments, step order.</summary>
     public class ControllerTests
     {
         private class Ui : ISurgeryUI

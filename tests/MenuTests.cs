@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 to 4 through the host, each in a process of its own.</summary>
+    /// <summary>The menu through the host (start, operations, modes, starting one), each in a process of its own.</summary>
     public class MenuTests
     {
         public static string Shipped(string name) => Path.Combine(Run.Root, "Assets", "Resources", "packages", name);

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 5 to 15 through the host with the shipped operation (README: field point to screen pixel).</summary>
+    /// <summary>The shipped operation through the host, step by step (README: field point to screen pixel).</summary>
     public class OperationTests
     {
         private const string Start = "click StartButton\nclick scalpel\nclick forceps\nclick scissors\nclick InventoryContinue\n";

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 16 to 19 through the host.</summary>
+    /// <summary>Quit, log out and sign in, links and panels, and the debug console through the host.</summary>
     public class SessionTests
     {
         [Fact]
